@@ -168,7 +168,18 @@ namespace UnityEngine
 
         internal static void Created(GameObject gameObject) => _building?.Add(gameObject);
 
-        internal static void RequestScene(string name) => _nextScene = name;
+        // The engine refuses a scene that is not in the build, with an error in the log.
+        internal static void RequestScene(string name)
+        {
+            if (_scenes.ContainsKey(name))
+            {
+                _nextScene = name;
+            }
+            else
+            {
+                Log.WriteLine($"error: scene '{name}' is not in the build");
+            }
+        }
 
         internal static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent)
         {

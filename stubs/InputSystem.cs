@@ -16,8 +16,7 @@ namespace UnityEngine.InputSystem
 
     public enum InputDeviceChange
     {
-        Added,
-        Removed
+        Added
     }
 
     public class InputDevice

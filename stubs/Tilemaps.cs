@@ -13,7 +13,6 @@ namespace UnityEngine.Tilemaps
         private readonly Dictionary<Vector3Int, TileBase> _tiles = new Dictionary<Vector3Int, TileBase>();
 
         public void SetTile(Vector3Int position, TileBase tile) => _tiles[position] = tile;
-        public TileBase GetTile(Vector3Int position) => _tiles.GetValueOrDefault(position);
         public bool HasTile(Vector3Int position) => _tiles.ContainsKey(position);
 
         // Draws each tile as '#', and each sprite at its cell as its name's first letter.

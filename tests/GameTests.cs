@@ -90,10 +90,10 @@ public class GameTests
         Play.Tap(devices[0], "escape");
         Assert.Equal(DisplayStyle.Flex, rows[0][2].style.display);
         Assert.Equal(DisplayStyle.None, rows[0][0].style.display);
-        Play.Tap(devices[4], "buttonSouth");
-        Assert.Equal(DisplayStyle.None, rows[0][2].style.display);
         Play.Tap(devices[0], "enter");
-        Assert.False(((Controls)InputUser.FindUserPairedToDevice(devices[0]).Value.actions).Menu.Select.enabled);
+        Assert.Equal(DisplayStyle.None, rows[0][2].style.display);
+        Play.Tap(devices[4], "buttonSouth");
+        Assert.False(((Controls)InputUser.FindUserPairedToDevice(devices[4]).Value.actions).Menu.Select.enabled);
     }
 
     [Fact]
@@ -366,18 +366,18 @@ public class GameTests
     public void EndScreenShowsEveryPlayerTiedOnTheTopScore()
     {
         List<Character> characters = Play.ToLevel(3);
-        Play.Finish(characters[0]);
         Play.Finish(characters[1]);
+        Play.Finish(characters[2]);
         characters = Play.NextLevel();
+        Play.Finish(characters[2]);
         Play.Finish(characters[1]);
-        Play.Finish(characters[0]);
         Host.Run(1.6f);
         List<VisualElement> cards = Play.Root<ScoreboardUI>().Q<VisualElement>("background").Children().ToList();
         Host.Run(8);
-        Assert.Equal(new[] { "3", "3", "0" }, cards.Take(3).Select(c => c.Q<Label>("score").text));
+        Assert.Equal(new[] { "0", "3", "3" }, cards.Take(3).Select(c => c.Q<Label>("score").text));
         Host.Run(2);
         List<VisualElement> winners = Play.Root<EndGameUI>().Q<VisualElement>("sprites").Children().ToList();
-        Assert.Equal(new[] { "1 standing", "2 standing" }, winners.Take(2).Select(w => w.style.backgroundImage.sprite.name));
+        Assert.Equal(new[] { "2 standing", "3 standing" }, winners.Take(2).Select(w => w.style.backgroundImage.sprite.name));
         Assert.All(winners.Skip(2), w => Assert.Equal(DisplayStyle.None, w.style.display));
         Assert.Equal(1, Play.Logged("sound: winnerSound"));
     }
