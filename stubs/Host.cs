@@ -104,7 +104,7 @@ namespace UnityEngine
         }
 
         public static List<T> Find<T>() =>
-            _objects.Where(o => !o.destroyed).SelectMany(o => o.components.OfType<T>()).ToList();
+            _objects.SelectMany(o => o.components.OfType<T>()).ToList();
 
         /// <summary>
         /// Destroys every object without messages and clears time, coroutines, devices, users,

@@ -134,6 +134,8 @@ public class GameTests
                 Assert.False(ground.HasTile(new Vector3Int(0, y, 0)) && y % 8 != 0);
             }
             Assert.Equal(map[0, 0] != 2, ground.HasTile(new Vector3Int(4, -8, 0)));
+            Tilemap background = Host.Find<Tilemap>().Single(t => t != ground);
+            Assert.All(new[] { new Vector3Int(-2, bottom - 2, 0), new Vector3Int(right + 1, 1, 0), new Vector3Int(4, -8, 0) }, p => Assert.True(background.HasTile(p)));
             Assert.Equal(new[] { new Vector2(-1, 1), new Vector2(right + 1, 1), new Vector2(right + 1, bottom - 1), new Vector2(-1, bottom - 1) },
                 Host.Find<PolygonCollider2D>().Single().GetPath(0));
 
