@@ -24,11 +24,10 @@ namespace UnityEngine
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent = null) =>
             Host.Instantiate(original, position, rotation, parent);
 
-        // Takes effect at the end of the frame.
-        public static void Destroy(Object obj) => Host.Destroy((obj as GameObject) ?? ((Component)obj).gameObject);
-
-        public static void DontDestroyOnLoad(Object target) =>
-            ((target as GameObject) ?? ((Component)target).gameObject).kept = true;
+        // Both take game objects, which is all the game hands them. Destroy takes effect at the
+        // end of the frame.
+        public static void Destroy(Object obj) => Host.Destroy((GameObject)obj);
+        public static void DontDestroyOnLoad(Object target) => ((GameObject)target).kept = true;
     }
 
     public class GameObject : Object
