@@ -20,6 +20,7 @@ public class GameTests
         Host.Run(4.3f);
         Host.Click("start-button");
         Host.Run(0.2f);
+        Assert.Equal(0, Play.Logged("sound: gameStart"));
         Host.Click("start-button");
         Host.Click("start-button");
         Host.Run(2.25f);
