@@ -235,10 +235,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour behaviour in Behaviours(true))
             {
-                if (!behaviour.destroyed)
-                {
-                    Call(behaviour, message);
-                }
+                Call(behaviour, message);
             }
         }
 
