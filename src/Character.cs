@@ -3,6 +3,7 @@ using UnityEngine;
 public class Character : MonoBehaviour
 {
     private CharacterMovement _movement;
+    private Coroutine _slow;
 
     public int characterNum { get; private set; }
 
@@ -17,9 +18,12 @@ public class Character : MonoBehaviour
 
     public void TakeDamage()
     {
-        // Each hit starts a new coroutine; overlapping hits each reset the modifier to 1 when
-        // their own 2 seconds end.
-        StartCoroutine(_movement.Slow());
+        // A new hit restarts the slow, so an earlier hit's end cannot cut the later one short.
+        if (_slow != null)
+        {
+            StopCoroutine(_slow);
+        }
+        _slow = StartCoroutine(_movement.Slow());
     }
 
     public void SetCharacterNum(int num)

@@ -68,8 +68,8 @@ public class CharacterSelectUI : MonoBehaviour
     }
 
     /// <summary>
-    /// The option classes stack: index 3 keeps option-2 and option-3 from earlier steps and adds
-    /// option-4. This relies on selections moving one step at a time from the previous class state.
+    /// The option classes stack: index 3 holds option-2, option-3 and option-4, also when it is
+    /// reached by wrapping from 0. Index 2 keeps option-2 from the step before it.
     /// </summary>
     public void SetSelection(int rowIndex, int characterIndex)
     {
@@ -92,6 +92,8 @@ public class CharacterSelectUI : MonoBehaviour
         }
         else if (characterIndex == 3)
         {
+            _characterRows[rowIndex].AddToClassList("option-2");
+            _characterRows[rowIndex].AddToClassList("option-3");
             _characterRows[rowIndex].AddToClassList("option-4");
         }
 

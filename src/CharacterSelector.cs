@@ -59,6 +59,21 @@ public class CharacterSelector : MonoBehaviour
     }
 
     /// <summary>
+    /// Stops listening for devices and turns off the joining and menu controls, so neither calls
+    /// into this selector once its scene is gone
+    /// </summary>
+    private void OnDestroy()
+    {
+        InputSystem.onDeviceChange -= InputSystem_onDeviceChange;
+        foreach (InputUser user in InputUser.all)
+        {
+            Controls controls = (Controls)user.actions;
+            controls.Connecting.Disable();
+            controls.Menu.Disable();
+        }
+    }
+
+    /// <summary>
     /// Sets up newly added keyboards and gamepads that are not yet paired
     /// </summary>
     /// <param name="arg1"></param>

@@ -133,7 +133,13 @@ namespace UnityEngine
         internal bool awoken;
         internal bool started;
 
-        public void StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
+        public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => Host.StopCoroutine(routine);
+    }
+
+    public class Coroutine
+    {
+        internal Coroutine() { }
     }
 
     public class WaitForSeconds

@@ -21,7 +21,7 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60;
         internal const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        private class Routine
+        private class Routine : Coroutine
         {
             public MonoBehaviour owner;
             public IEnumerator body;
@@ -212,8 +212,14 @@ namespace UnityEngine
         }
 
         // Runs the routine at once to its first yield.
-        internal static void StartCoroutine(MonoBehaviour owner, IEnumerator body) =>
-            Resume(new Routine { owner = owner, body = body });
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator body)
+        {
+            var routine = new Routine { owner = owner, body = body };
+            Resume(routine);
+            return routine;
+        }
+
+        internal static void StopCoroutine(Coroutine routine) => _routines.Remove((Routine)routine);
 
         internal static void Call(MonoBehaviour behaviour, string message, params object[] args)
         {

@@ -47,7 +47,8 @@ public class GameTests
     [Fact]
     public void TwoPlayersJoinPickDistinctCharactersAndStartTheMatch()
     {
-        InputDevice keyboard = Play.ToSelection(0)[0];
+        List<InputDevice> devices = Play.ToSelection(1);
+        InputDevice keyboard = devices[0];
         Gamepad gamepad = InputSystem.AddDevice<Gamepad>();
         Play.Tap(gamepad, "buttonSouth");
         Play.Tap(keyboard, "enter");
@@ -59,7 +60,7 @@ public class GameTests
         Assert.NotEqual(rows[1].style.backgroundColor, rows[0].style.backgroundColor);
         Play.Tap(gamepad, "dpad/left");
         VisualElement options = Play.Root<CharacterSelector>().Q<VisualElement>("character-holder")[0];
-        Assert.True(options.ClassListContains("option-4"));
+        Assert.All(new[] { "option-2", "option-3", "option-4" }, c => Assert.True(options.ClassListContains(c)));
         Assert.Equal(3, options.Children().ToList().FindIndex(o => !o.ClassListContains("character-background")));
         Play.Tap(gamepad, "buttonSouth");
 
@@ -69,6 +70,9 @@ public class GameTests
         Assert.All(game.connectedUsers, u => Assert.DoesNotContain(u.actions, a => a.enabled));
         Play.NextLevel();
         Assert.Equal(2, Host.Find<Character>().Count);
+        // The idle gamepad no longer joins, and a gamepad plugged in now is left unpaired.
+        Assert.False(((Controls)InputUser.FindUserPairedToDevice(devices[1]).Value.actions).Connecting.Connect.enabled);
+        Assert.False(InputUser.FindUserPairedToDevice(InputSystem.AddDevice<Gamepad>()).HasValue);
     }
 
     [Fact]
