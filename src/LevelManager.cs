@@ -200,13 +200,13 @@ public class LevelManager : MonoBehaviour
         {
             for (int j = 0; j < width; j++)
             {
-                int xSpot = j * 10;
-                int ySpot = i * 8;
+                int xSpot = j * GameManager.ROOM_WIDTH;
+                int ySpot = i * GameManager.ROOM_HEIGHT;
                 Instantiate(GameManager.Instance.GetRoom(map[j, i]), new Vector2(xSpot, -ySpot), Quaternion.identity, transform);
             }
         }
-        int maxWidth = width * 10;
-        int maxHeight = -height * 8;
+        int maxWidth = width * GameManager.ROOM_WIDTH;
+        int maxHeight = -height * GameManager.ROOM_HEIGHT;
         // Fills a two-tile solid border around the room area and background everywhere. With
         // maxWidth 40 and maxHeight -24, ground goes at x -2..-1 and 40..41 and at y 0..1 and
         // -25..-26.

@@ -72,8 +72,9 @@ public class ScoreboardUI : MonoBehaviour
         {
             // Sets the exact totals, since adding float steps may stop just under the integer.
             scoreCards[i].Q<Label>("score").text = points[i].ToString();
-            // Any player with at least one point ends the game; otherwise another level follows.
-            if (points[i] >= 1)
+            // Any player with at least SCORE_TO_WIN points ends the game; otherwise another level
+            // follows.
+            if (points[i] >= GameManager.SCORE_TO_WIN)
             {
                 hasWinner = true;
             }
