@@ -103,7 +103,7 @@ public class AudioManager : MonoBehaviour
         // before the clip swap.
         for (int i = 9; i >= 0; i--)
         {
-            _source.volume = i / ((float)10);
+            _source.volume = i / 10f;
             yield return new WaitForSeconds(.2f);
         }
 
@@ -112,7 +112,7 @@ public class AudioManager : MonoBehaviour
 
         for(int i = 1; i <= 10; i++)
         {
-            _source.volume = i / ((float)10);
+            _source.volume = i / 10f;
             yield return new WaitForSeconds(.2f);
         }
     }

@@ -61,8 +61,8 @@ public class GameManager : MonoBehaviour
         }
 
         // Starting grid is 3 by 2 rooms; it grows after every round.
-        levelWidth = 3; // 3
-        levelHeight = 2; // 2
+        levelWidth = 3;
+        levelHeight = 2;
         connectedUsers = new List<InputUser>();
         userCharacterPrefabs = new List<GameObject>();
         characterPoints = new int[0];

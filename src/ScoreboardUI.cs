@@ -59,7 +59,7 @@ public class ScoreboardUI : MonoBehaviour
         {
             for (int j = 0; j < counters.Length; j++)
             {
-                counters[j] += (float) points[j] / 20f;
+                counters[j] += points[j] / 20f;
                 scoreCards[j].Q<Label>("score").text = ((int) counters[j]).ToString();
             }
             yield return new WaitForSeconds(0.1f);
