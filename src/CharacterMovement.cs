@@ -161,19 +161,19 @@ public class CharacterMovement : MonoBehaviour
     }
 
 
-    private void Move_performed(InputAction.CallbackContext obj)
+    private void Move_performed(InputAction.CallbackContext context)
     {
         // Rounds up, so any positive axis value becomes 1 and values from -1 up to and excluding 0
         // become -1 or 0, e.g. -0.4 gives 0.
-        _moveDir = Mathf.CeilToInt(obj.ReadValue<float>());
+        _moveDir = Mathf.CeilToInt(context.ReadValue<float>());
     }
 
-    private void Move_canceled(InputAction.CallbackContext obj)
+    private void Move_canceled(InputAction.CallbackContext context)
     {
         _moveDir = 0;
     }
 
-    private void Jump_performed(InputAction.CallbackContext obj)
+    private void Jump_performed(InputAction.CallbackContext context)
     {
         if (_isGrounded)
         {

@@ -76,22 +76,22 @@ public class CharacterSelector : MonoBehaviour
     /// <summary>
     /// Sets up newly added keyboards and gamepads that are not yet paired
     /// </summary>
-    /// <param name="arg1"></param>
-    /// <param name="arg2"></param>
-    private void InputSystem_onDeviceChange(InputDevice arg1, InputDeviceChange arg2)
+    /// <param name="device"></param>
+    /// <param name="change"></param>
+    private void InputSystem_onDeviceChange(InputDevice device, InputDeviceChange change)
     {
         // Wrong device
-        if (!(arg1 is Keyboard) && !(arg1 is Gamepad))
+        if (!(device is Keyboard) && !(device is Gamepad))
         {
             return;
         }
 
-        if (arg2 == InputDeviceChange.Added)
+        if (change == InputDeviceChange.Added)
         {
             // If a device has been added check if it isnt paired with anything before giving it easy access to these controls
-            if (!InputUser.FindUserPairedToDevice(arg1).HasValue)
+            if (!InputUser.FindUserPairedToDevice(device).HasValue)
             {
-                SetupDevice(arg1);
+                SetupDevice(device);
             }
         }
     }
@@ -118,9 +118,9 @@ public class CharacterSelector : MonoBehaviour
         controls.Connecting.Enable();
     }
 
-    private void Right_performed(InputAction.CallbackContext obj)
+    private void Right_performed(InputAction.CallbackContext context)
     {
-        InputUser user = InputUser.FindUserPairedToDevice(obj.control.device).Value;
+        InputUser user = InputUser.FindUserPairedToDevice(context.control.device).Value;
 
         int i = 0;
         // Finds the row of this user; if absent, i reaches 4 and the next index is out of range.
@@ -132,9 +132,9 @@ public class CharacterSelector : MonoBehaviour
         }
     }
 
-    private void Left_performed(InputAction.CallbackContext obj)
+    private void Left_performed(InputAction.CallbackContext context)
     {
-        InputUser user = InputUser.FindUserPairedToDevice(obj.control.device).Value;
+        InputUser user = InputUser.FindUserPairedToDevice(context.control.device).Value;
 
         int i = 0;
         for (; i < 4 && !_connectedUserIDs[i].Equals(user.id); i++) ;
@@ -145,9 +145,9 @@ public class CharacterSelector : MonoBehaviour
         }
     }
 
-    private void Back_performed(InputAction.CallbackContext obj)
+    private void Back_performed(InputAction.CallbackContext context)
     {
-        InputUser user = InputUser.FindUserPairedToDevice(obj.control.device).Value;
+        InputUser user = InputUser.FindUserPairedToDevice(context.control.device).Value;
 
         int i = 0;
         for (; i < 4 && !_connectedUserIDs[i].Equals(user.id); i++) ;
@@ -172,9 +172,9 @@ public class CharacterSelector : MonoBehaviour
         }
     }
 
-    private void Select_performed(InputAction.CallbackContext obj)
+    private void Select_performed(InputAction.CallbackContext context)
     {
-        InputUser user = InputUser.FindUserPairedToDevice(obj.control.device).Value;
+        InputUser user = InputUser.FindUserPairedToDevice(context.control.device).Value;
 
         int i = 0;
         for (; i < 4 && !_connectedUserIDs[i].Equals(user.id); i++) ;
@@ -222,7 +222,7 @@ public class CharacterSelector : MonoBehaviour
         }
     }
 
-    private void Connect_performed(InputAction.CallbackContext obj)
+    private void Connect_performed(InputAction.CallbackContext context)
     {
         int i = 0;
         // Joins into the first free row; a fifth join attempt is ignored.
@@ -230,9 +230,9 @@ public class CharacterSelector : MonoBehaviour
 
         if(i < 4)
         {
-            InputUser temp = InputUser.FindUserPairedToDevice(obj.control.device).Value;
-            _connectedUserIDs[i] = temp.id;
-            Controls controls = (Controls)temp.actions;
+            InputUser user = InputUser.FindUserPairedToDevice(context.control.device).Value;
+            _connectedUserIDs[i] = user.id;
+            Controls controls = (Controls)user.actions;
             controls.Connecting.Disable();
             controls.Menu.Enable();
             _ui.CharacterConnect(i);

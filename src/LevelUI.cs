@@ -28,12 +28,12 @@ public class LevelUI : MonoBehaviour
     // Unity Functions
     private void Awake()
     {
-        VisualElement uiDoc = GetComponent<UIDocument>().rootVisualElement;
-        _oneCount = uiDoc.Q<Label>("one-count");
-        _twoCount = uiDoc.Q<Label>("two-count");
-        _threeCount = uiDoc.Q<Label>("three-count");
-        _goCount = uiDoc.Q<Label>("go-count");
-        _winnerMessage = uiDoc.Q<Label>("winner-message");
+        VisualElement root = GetComponent<UIDocument>().rootVisualElement;
+        _oneCount = root.Q<Label>("one-count");
+        _twoCount = root.Q<Label>("two-count");
+        _threeCount = root.Q<Label>("three-count");
+        _goCount = root.Q<Label>("go-count");
+        _winnerMessage = root.Q<Label>("winner-message");
 
         StartCoroutine(Countdown());
     }

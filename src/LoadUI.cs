@@ -30,11 +30,11 @@ public class LoadUI : MonoBehaviour
         // Needed because LoadNext is called partway through and would otherwise unload this
         // overlay along with the old scene.
         DontDestroyOnLoad(gameObject);
-        VisualElement uiDoc = GetComponent<UIDocument>().rootVisualElement;
-        _cover = uiDoc.Q<VisualElement>("cover");
-        _load1 = uiDoc.Q<VisualElement>("load1");
-        _load2 = uiDoc.Q<VisualElement>("load2");
-        _load3 = uiDoc.Q<VisualElement>("load3");
+        VisualElement root = GetComponent<UIDocument>().rootVisualElement;
+        _cover = root.Q<VisualElement>("cover");
+        _load1 = root.Q<VisualElement>("load1");
+        _load2 = root.Q<VisualElement>("load2");
+        _load3 = root.Q<VisualElement>("load3");
 
         StartCoroutine(LoadScreen());
     }

@@ -29,11 +29,11 @@ public class MenuUI : MonoBehaviour
     // Unity Functions
     private void Awake()
     {
-        VisualElement uiDoc = GetComponent<UIDocument>().rootVisualElement;
-        _background = uiDoc.Q<VisualElement>("background");
-        _menu = uiDoc.Q<VisualElement>("menu");
-        _button = uiDoc.Q<Button>("start-button");
-        _fill = uiDoc.Q<VisualElement>("fill");
+        VisualElement root = GetComponent<UIDocument>().rootVisualElement;
+        _background = root.Q<VisualElement>("background");
+        _menu = root.Q<VisualElement>("menu");
+        _button = root.Q<Button>("start-button");
+        _fill = root.Q<VisualElement>("fill");
 
         _buttonPressed = false;
 
